@@ -356,9 +356,10 @@ namespace InputCurve
 		private void setupColumn(DataColumn column, ColType colType)
 		{
 			column.ExtendedProperties.Add("ColType",colType);
-			// Relies on AutoGenerateColumns having already made a text box column named after the
-			// data column; it is cast directly, so any other column type throws.
+			// AutoGenerateColumns may already have made a text box column named after the data
+			// column, else one is added here; it is cast directly, so any other column type throws.
 			DataGridViewTextBoxColumn dgvColumn=(DataGridViewTextBoxColumn) dataGridView.Columns[column.ColumnName];
+			if (dgvColumn==null) dataGridView.Columns.Add(dgvColumn=new DataGridViewTextBoxColumn());
       dgvColumn.DataPropertyName=column.ColumnName;
       dgvColumn.Name=column.ColumnName;
       dgvColumn.HeaderText=column.ColumnName;
