@@ -320,9 +320,9 @@ namespace ExtMath
         }
 
         /// <summary>
-        /// Inverts in place and throws for a non-square or singular matrix. If it throws for a
-        /// singular matrix, the values are left partly reduced. Operator ! calls this on a copy, so
-        /// its operand stays unchanged.
+        /// Inverts in place by Gauss-Jordan elimination with partial pivoting and throws for a
+        /// non-square or singular matrix, which is then left unchanged. Operator ! calls this on a
+        /// copy, so its operand stays unchanged.
         /// </summary>
         public void Inv()
         {
@@ -333,23 +333,37 @@ namespace ExtMath
             {
                 int k, i, j;
 
+                // Augmented matrix [this | unit]: the row operations that reduce the left half to
+                // the unit matrix turn the right half into the inverse.
+                Matrix T = new Matrix(m_rows, 2 * m_cols);
+                for (i = 0; i < m_rows; i++)
+                {
+                    for (j = 0; j < m_cols; j++)
+                        T.m_val[i, j] = m_val[i, j];
+                    T.m_val[i, m_cols + i] = 1;
+                }
+
                 for (k = 0; k < m_rows; k++)
                 {
                     // Integer k is the rank of the pivot
-                    if (pivot(k) == (-1)) throw new Exception("Inversion of a singular matrix.");
+                    if (T.pivot(k) == (-1)) throw new Exception("Inversion of a singular matrix.");
                     // Scaling the pivot row
-                    double sum = m_val[k, k];
-                    for (j = 0; j < m_rows; j++) m_val[k, j] = m_val[k, j] / sum;
+                    double sum = T.m_val[k, k];
+                    for (j = 0; j < T.m_cols; j++) T.m_val[k, j] = T.m_val[k, j] / sum;
 
                     // Zero out elements over and below the pivot.
                     for (i = 0; i < m_rows; i++)
                         if (i != k)
                         {
-                            double temp = m_val[i, k];
-                            for (j = 0; j < m_rows; j++)
-                                m_val[i, j] -= temp * m_val[k, j];
+                            double temp = T.m_val[i, k];
+                            for (j = 0; j < T.m_cols; j++)
+                                T.m_val[i, j] -= temp * T.m_val[k, j];
                         }
                 }
+
+                for (i = 0; i < m_rows; i++)
+                    for (j = 0; j < m_cols; j++)
+                        m_val[i, j] = T.m_val[i, m_cols + j];
 
             }
         }
