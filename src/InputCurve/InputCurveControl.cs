@@ -366,8 +366,8 @@ namespace InputCurve
 
     /// <summary>
     /// Holds data values while drawPoints computes the ranges, then is overwritten with screen
-    /// coordinates for HitTest. It is not cleared when the table becomes empty, so old positions
-    /// stay.
+    /// coordinates for HitTest. Each paint clears it first, so an empty or missing table leaves no
+    /// positions.
     /// </summary>
     double[,] points;
 
@@ -478,6 +478,7 @@ namespace InputCurve
       double a = 0, b = 0, c = 0;
       ColType colType = ColType.number;
       bool[] highlighted = null;
+      points = null;
       if (m_dataTable != null)
       {
         if (m_dataTable.Columns.Count > 0)
