@@ -154,6 +154,20 @@ namespace InputCurve.Tests
     }
 
     [Fact]
+    public void FillingBeforeShowStartsNoPendingRow()
+    {
+      AddPoints();
+      form.Show();
+      DataGridView grid = form.DataGridView;
+      Assert.Equal(3, ((DataView)grid.DataSource).Count);
+      Assert.Equal(4, grid.Rows.Count);
+      grid.CurrentCell = grid.Rows[2].Cells[1];
+      Assert.Equal(3, form.GetDataCount());
+      Gui.Paint(form.Graph);
+      Gui.Where(form.Graph, 2);
+    }
+
+    [Fact]
     public void DoubleClickWithoutHighlightTableDoesNothing()
     {
       AddPoints();
@@ -229,6 +243,7 @@ namespace InputCurve.Tests
       form.AllowEdit = true;
 
       form.Show();
+      Assert.Equal(3, form.DataGridView.Rows.Count);
       int paints = 0;
       form.Graph.Paint += delegate { paints++; };
       form.Graph.Update();

@@ -115,6 +115,7 @@ namespace InputCurve
 			// 
 			// dataGridView
 			// 
+			this.dataGridView.AllowUserToAddRows = false;
 			this.dataGridView.AutoGenerateColumns = true;
 			this.dataGridView.DataSource = this.dataView1;
 			this.dataGridView.Dock = System.Windows.Forms.DockStyle.Left;
@@ -206,6 +207,17 @@ namespace InputCurve
 
 		}
 		#endregion
+
+		/// <summary>
+		/// Turns the grid's new-row line on only once the dialog loads (AllowNew still decides whether
+		/// it shows): while it was on, the first AddData into the empty table made the grid start a
+		/// blank row on dataView1, which the next move to another row committed.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			dataGridView.AllowUserToAddRows=true;
+			base.OnLoad(e);
+		}
 		
 		/// <summary>
 		/// Permits the user to delete rows from the underlying DataView.
