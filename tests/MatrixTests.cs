@@ -43,6 +43,8 @@ namespace InputCurve.Tests
       Assert.False(M(1, 2) == M(2, 1));
       Assert.True(M(1, 2) != M(1, 3));
       Assert.False(M(2, 2).Equals(M(2, 3)));
+      Matrix none = null;
+      Assert.True(M(1, 1) != none && !(none == M(1, 1)) && none == null);
     }
 
     [Fact]

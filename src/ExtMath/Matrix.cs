@@ -209,6 +209,9 @@ namespace ExtMath
         // Equal matrices
         public static bool operator ==(Matrix m1, Matrix m2)
         {
+            // The casts to object compare references, so null equals only null.
+            if ((object)m1 == null || (object)m2 == null)
+                return (object)m1 == (object)m2;
             if (m1.m_rows != m2.m_rows || m1.m_cols != m2.m_cols)
                 return false;
             else
@@ -672,8 +675,6 @@ namespace ExtMath
             // obj is typed as object here, so this compares references only.
             if (obj == this) return true;
             Matrix m = obj as Matrix;
-            // The cast to object avoids the overloaded ==, which would read fields of a null
-            // matrix.
             if ((object)m == null)
                 return false;
             else
@@ -681,9 +682,14 @@ namespace ExtMath
         }
 
         // Matrix hash code
+        // Built from the size and the values, as Equals compares them.
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            int hash = m_rows * 31 + m_cols;
+            for (int i = 0; i < m_rows; i++)
+                for (int j = 0; j < m_cols; j++)
+                    hash = hash * 31 + m_val[i, j].GetHashCode();
+            return hash;
         }
 
         // Matrix string converter (1)
