@@ -101,6 +101,12 @@ namespace InputCurve.Tests
       Plot(ColType.time, typeof(TimeSpan), TimeSpan.Zero, 1.0, TimeSpan.FromSeconds(40), 1.0, TimeSpan.FromSeconds(100), 1.0);
       Bitmap times = Gui.Paint(graph);
       Assert.Equal(9, Gui.Xs(times, top + 2, Grid).Count);
+
+      // One time in whole seconds leaves no range after rounding to the tick; the axis still gets one.
+      Plot(ColType.time, typeof(TimeSpan), TimeSpan.FromSeconds(30), 1.0);
+      Bitmap one = Gui.Paint(graph);
+      Point p = Gui.Where(graph, 0);
+      Assert.True(Gui.Xs(one, p.Y, Axis).First() < p.X && p.X < Gui.Xs(one, p.Y, Axis).Last());
     }
 
     [Fact]

@@ -456,6 +456,7 @@ namespace InputCurve
         g.DrawString(label, this.Font, textBrush, -y, x, stringFormat);
         g.ResetTransform();
       }
+      stringFormat.Dispose();
     }
 
     /// <summary>
@@ -645,6 +646,12 @@ namespace InputCurve
         }
         x2 = Math.Floor(x2 / xTick) * xTick;
         x3 = Math.Ceiling(x3 / xTick) * xTick;
+        // A range still zero (one time in whole seconds, or no rows) is widened by a tick each way.
+        if (x3 == x2)
+        {
+          x2 -= xTick;
+          x3 += xTick;
+        }
       }
       adjust(ref minX, ref maxX, ref yTick);
 
@@ -676,8 +683,8 @@ namespace InputCurve
       drawLabel(g, s2, textBrush, cx1, cy1 + this.m_tickSize, colType); // x tick label
       g.DrawString(s3, Font, textBrush, r.Left + leftOffset, cy1, sf2); // y tick label
       g.DrawString(s4, Font, textBrush, r.Left + leftOffset, cy0, sf2); // y tick label
-      // The x range is never zero here for numbers, as adjust widens it; sfx and sfy map data
-      // units to pixels with y growing downward.
+      // The x range is never zero here, as adjust or the widening above sees to it; sfx and sfy map
+      // data units to pixels with y growing downward.
       double sfx = (cx1 - cx0) / (x3 - x2);
       double sfy = (cy1 - cy0) / (maxX - minX);
       if (xTick != 0)
@@ -790,6 +797,13 @@ namespace InputCurve
         }
       }
       g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.Default;
+      foreach (Pen pen in linePens)
+        pen.Dispose();
+      markPen.Dispose();
+      axisPen.Dispose();
+      gridPen.Dispose();
+      sf.Dispose();
+      sf2.Dispose();
     }
 
     protected override void OnPaint(PaintEventArgs e)
@@ -853,6 +867,8 @@ namespace InputCurve
         // paint handler.
         e.Graphics.DrawString(ex.Message + "\n" + ex.StackTrace, this.Font, textBrush, rect);
       }
+      textBrush.Dispose();
+      sf.Dispose();
     }
 
     protected override void OnSizeChanged(EventArgs e)
