@@ -474,8 +474,8 @@ namespace InputCurve
       Pen gridPen = new Pen(m_gridColor);
       int i;
       int n = 0;
-      double x = 0, x2 = 0, x3 = 0, y = 0;
-      double minX = 0, maxX = 0, xTick = 0, yTick = 0;
+      double x = 0, minX = 0, maxX = 0, y = 0;
+      double minY = 0, maxY = 0, xTick = 0, yTick = 0;
       double a = 0, b = 0, c = 0;
       ColType colType = ColType.number;
       bool[] highlighted = null;
@@ -522,22 +522,21 @@ namespace InputCurve
           highlighted[i] = (bool)m_highlights[dr];
         else
           highlighted[i] = false;
-        // Despite their names, minX and maxX track the y range; x2 and x3 track the x range.
         if (i == 0)
         {
-          x2 = x3 = x;
-          minX = maxX = y;
+          minX = maxX = x;
+          minY = maxY = y;
         }
         else
         {
-          if (x < x2)
-            x2 = x;
-          if (y < minX)
-            minX = y;
-          if (x > x3)
-            x3 = x;
-          if (y > maxX)
-            maxX = y;
+          if (x < minX)
+            minX = x;
+          if (y < minY)
+            minY = y;
+          if (x > maxX)
+            maxX = x;
+          if (y > maxY)
+            maxY = y;
         }
       }
       if (m_flagParabola)
@@ -550,10 +549,10 @@ namespace InputCurve
               a = -1;
               b = 1;
               c = 1;
-              x2 = -1;
-              x3 = 1;
               minX = -1;
               maxX = 1;
+              minY = -1;
+              maxY = 1;
             }
             break;
           case 1:
@@ -564,10 +563,10 @@ namespace InputCurve
               a = -y / (3 * x * x);
               b = 0;
               c = 4 * y / 3;
-              x2 = 0;
-              x3 = 2 * x;
               minX = 0;
-              maxX = c;
+              maxX = 2 * x;
+              minY = 0;
+              maxY = c;
             }
             break;
           case 3:
@@ -586,33 +585,33 @@ namespace InputCurve
             double z0 = (-b + e2) / (2 * a);
             double z1 = (-b - e2) / (2 * a);
             x = Math.Max(z0, z1);
-            if (x > x3)
+            if (x > maxX)
             {
-              x3 = x;
-              if (minX > 0)
-                minX = 0;
-              if (maxX < 0)
-                maxX = 0;
+              maxX = x;
+              if (minY > 0)
+                minY = 0;
+              if (maxY < 0)
+                maxY = 0;
             }
           }
           // The vertex is the extreme of the curve; when it lies inside the x range its y must
           // enter the vertical range or the curve would be clipped.
           x = -b / (2 * a);
-          if (x > x2 && x < x3)
+          if (x > minX && x < maxX)
           {
             y = c - b * b / (4 * a);
-            if (y < minX)
-              minX = y;
-            if (y > maxX)
-              maxX = y;
+            if (y < minY)
+              minY = y;
+            if (y > maxY)
+              maxY = y;
           }
         }
       }
       if (colType == ColType.number)
-        adjust(ref x2, ref x3, ref xTick);
+        adjust(ref minX, ref maxX, ref xTick);
       else
       {
-        double diff = x3 - x2;
+        double diff = maxX - minX;
         double[] intervals = null;
         switch (colType)
         {
@@ -624,8 +623,8 @@ namespace InputCurve
             intervals = DateIntervals;
             break;
           case ColType.time:
-            x2 = Math.Floor(x2);
-            x3 = Math.Ceiling(x3);
+            minX = Math.Floor(minX);
+            maxX = Math.Ceiling(maxX);
             xTick = Math.Ceiling(diff / (8.0 * 86400.0)) * 86400.0;
             intervals = TimeIntervals;
             break;
@@ -644,21 +643,21 @@ namespace InputCurve
           }
           i++;
         }
-        x2 = Math.Floor(x2 / xTick) * xTick;
-        x3 = Math.Ceiling(x3 / xTick) * xTick;
+        minX = Math.Floor(minX / xTick) * xTick;
+        maxX = Math.Ceiling(maxX / xTick) * xTick;
         // A range still zero (one time in whole seconds, or no rows) is widened by a tick each way.
-        if (x3 == x2)
+        if (maxX == minX)
         {
-          x2 -= xTick;
-          x3 += xTick;
+          minX -= xTick;
+          maxX += xTick;
         }
       }
-      adjust(ref minX, ref maxX, ref yTick);
+      adjust(ref minY, ref maxY, ref yTick);
 
-      string s1 = formatLabel(x2, colType);
-      string s2 = formatLabel(x3, colType);
-      string s3 = minX.ToString();
-      string s4 = maxX.ToString();
+      string s1 = formatLabel(minX, colType);
+      string s2 = formatLabel(maxX, colType);
+      string s3 = minY.ToString();
+      string s4 = maxY.ToString();
       SizeF sz1 = g.MeasureString(s1, this.Font, r.Width);
       SizeF sz2 = g.MeasureString(s2, this.Font, r.Width);
       SizeF sz3 = g.MeasureString(s3, this.Font, r.Width);
@@ -685,24 +684,24 @@ namespace InputCurve
       g.DrawString(s4, Font, textBrush, r.Left + leftOffset, cy0, sf2); // y tick label
       // The x range is never zero here, as adjust or the widening above sees to it; sfx and sfy map
       // data units to pixels with y growing downward.
-      double sfx = (cx1 - cx0) / (x3 - x2);
-      double sfy = (cy1 - cy0) / (maxX - minX);
+      double sfx = (cx1 - cx0) / (maxX - minX);
+      double sfy = (cy1 - cy0) / (maxY - minY);
       if (xTick != 0)
       {
         // Ticks are stepped outward from zero, or from the range edge nearest zero, so a tick
         // always lands on zero; zero itself is drawn later in the axis colour.
-        x = Math.Max(x2, 0) + xTick;
-        while (x < x3)
+        x = Math.Max(minX, 0) + xTick;
+        while (x < maxX)
         {
-          float tx = (float)(cx0 + (x - x2) * sfx);
+          float tx = (float)(cx0 + (x - minX) * sfx);
           drawLabel(g, formatLabel(x, colType), textBrush, tx, cy1 + this.m_tickSize, colType); // x tick label
           g.DrawLine(gridPen, tx, cy0, tx, cy1 + this.m_tickSize); // tick
           x += xTick;
         }
-        x = Math.Min(x3, 0) - xTick;
-        while (x > x2)
+        x = Math.Min(maxX, 0) - xTick;
+        while (x > minX)
         {
-          float tx = (float)(cx0 + (x - x2) * sfx);
+          float tx = (float)(cx0 + (x - minX) * sfx);
           drawLabel(g, formatLabel(x, colType), textBrush, tx, cy1 + this.m_tickSize, colType); // x tick label
           g.DrawLine(gridPen, tx, cy0, tx, cy1 + this.m_tickSize); // tick
           x -= xTick;
@@ -710,20 +709,20 @@ namespace InputCurve
       }
       if (yTick != 0)
       {
-        y = Math.Max(minX, 0) + yTick;
-        while (y < maxX)
+        y = Math.Max(minY, 0) + yTick;
+        while (y < maxY)
         {
-          float ty = (float)(cy1 - (y - minX) * sfy);
+          float ty = (float)(cy1 - (y - minY) * sfy);
           // The cast to decimal avoids long binary fractions such as 0.30000000000000004 in the
           // labels.
           g.DrawString(((decimal)y).ToString(), Font, textBrush, r.Left + leftOffset, ty, sf2); // y tick label
           g.DrawLine(gridPen, cx0 - this.m_tickSize, ty, cx1, ty); // tick
           y += yTick;
         }
-        y = Math.Min(maxX, 0) - yTick;
-        while (y > minX)
+        y = Math.Min(maxY, 0) - yTick;
+        while (y > minY)
         {
-          float ty = (float)(cy1 - (y - minX) * sfy);
+          float ty = (float)(cy1 - (y - minY) * sfy);
           g.DrawString(((decimal)y).ToString(), Font, textBrush, r.Left + leftOffset, ty, sf2); // y tick label
           g.DrawLine(gridPen, cx0 - this.m_tickSize, ty, cx1, ty); // tick
           y -= yTick;
@@ -733,15 +732,15 @@ namespace InputCurve
       g.DrawLine(axisPen, cx0 - this.m_tickSize, cy0, cx1, cy0); // top line
       g.DrawLine(axisPen, cx1, cy0, cx1, cy1 + this.m_tickSize); // right line
       g.DrawLine(axisPen, cx0 - this.m_tickSize, cy1, cx1, cy1); // bottom line
-      if (x2 < 0 && x3 > 0)
+      if (minX < 0 && maxX > 0)
       {
-        x = cx0 + (0 - x2) * sfx;
+        x = cx0 + (0 - minX) * sfx;
         drawLabel(g, formatLabel(0, colType), textBrush, (float)x, cy1 + this.m_tickSize, colType); // 0 tick label
         g.DrawLine(axisPen, (float)x, cy0, (float)x, cy1 + this.m_tickSize); // 0 tick
       }
-      if (minX < 0 && maxX > 0)
+      if (minY < 0 && maxY > 0)
       {
-        y = cy1 - (0 - minX) * sfy;
+        y = cy1 - (0 - minY) * sfy;
         g.DrawString("0", Font, textBrush, r.Left + leftOffset, (float)y, sf2); // 0 tick label
         g.DrawLine(axisPen, cx0 - this.m_tickSize, (float)y, cx1, (float)y); // 0 tick
       }
@@ -749,8 +748,8 @@ namespace InputCurve
       for (i = 0; i < n; i++)
       {
         // The points are turned into screen coordinates here, which HitTest then uses.
-        points[i, 0] = cx0 + (points[i, 0] - x2) * sfx;
-        points[i, 1] = cy1 - (points[i, 1] - minX) * sfy;
+        points[i, 0] = cx0 + (points[i, 0] - minX) * sfx;
+        points[i, 1] = cy1 - (points[i, 1] - minY) * sfy;
         g.DrawRectangle(markPen, (float)points[i, 0] - m_markSize, (float)points[i, 1] - m_markSize, m_markSize * 2, m_markSize * 2);
         if (highlighted[i])
           g.DrawRectangle(markPen, (float)points[i, 0] - m_markSize * 2, (float)points[i, 1] - m_markSize * 2, m_markSize * 4, m_markSize * 4);
@@ -768,19 +767,19 @@ namespace InputCurve
         // equals lx.
         for (tx = cx0; tx < cx1; tx += 8)
         {
-          x = (tx - cx0) / sfx + x2;
+          x = (tx - cx0) / sfx + minX;
           y = a * x * x + b * x + c;
-          ty = cy1 - (y - minX) * sfy;
+          ty = cy1 - (y - minY) * sfy;
           if (tx != lx)
             g.DrawLine(linePens[0], (float)lx, (float)ly, (float)tx, (float)ty);
           lx = tx;
           ly = ty;
         }
-        // The last segment ends exactly at the right edge, where the x value is x3.
+        // The last segment ends exactly at the right edge, where the x value is maxX.
         if (lx < cx1)
         {
-          y = a * x3 * x3 + b * x3 + c;
-          ty = cy1 - (y - minX) * sfy;
+          y = a * maxX * maxX + b * maxX + c;
+          ty = cy1 - (y - minY) * sfy;
           g.DrawLine(linePens[0], (float)lx, (float)ly, (float)cx1, (float)ty);
         }
       }
