@@ -376,16 +376,16 @@ namespace InputCurve
     /// </summary>
     static void adjust(ref double min, ref double max, ref double tick)
     {
-      double a = max - min;
-      if (a > 0)
+      double range = max - min;
+      if (range > 0)
       {
-        double b = Math.Log10(a);
+        double magnitude = Math.Log10(range);
         // The bounds snap to a power of ten about one fifth of the range. For a range of 37, log10
         // is 1.57, so factor is 10^0 = 1 and tick is 10^1 = 10.
-        double factor = Math.Pow(10, Math.Floor(b - 0.7));
+        double factor = Math.Pow(10, Math.Floor(magnitude - 0.7));
         min = Math.Floor(min / factor) * factor;
         max = Math.Ceiling(max / factor) * factor;
-        tick = Math.Pow(10, Math.Floor(b - 0.2));
+        tick = Math.Pow(10, Math.Floor(magnitude - 0.2));
       }
       else
       {
@@ -762,7 +762,7 @@ namespace InputCurve
         double tx;
         double ty = 0;
         // The clip keeps parts of the curve beyond the vertical range inside the plot box.
-        g.SetClip(RectangleF.FromLTRB((float)cx0, (float)cy0, (float)(cx1 + 1), (float)(cy1 + 1)));
+        g.SetClip(RectangleF.FromLTRB(cx0, cy0, cx1 + 1, cy1 + 1));
         // The curve is sampled every 8 pixels; the first pass only sets the start point because tx
         // equals lx.
         for (tx = cx0; tx < cx1; tx += 8)
@@ -780,7 +780,7 @@ namespace InputCurve
         {
           y = a * maxX * maxX + b * maxX + c;
           ty = cy1 - (y - minY) * sfy;
-          g.DrawLine(linePens[0], (float)lx, (float)ly, (float)cx1, (float)ty);
+          g.DrawLine(linePens[0], (float)lx, (float)ly, cx1, (float)ty);
         }
       }
       else
@@ -850,7 +850,7 @@ namespace InputCurve
         sz = e.Graphics.MeasureString(m_yLabel, this.Font, rect.Height);
         // In the rotated system the left label's x is negative, measured from the bottom edge,
         // which centres it vertically.
-        r = new RectangleF((rect.Height - sz.Width) / 2 - rect.Bottom, (float)rect.Left, sz.Width, sz.Height);
+        r = new RectangleF((rect.Height - sz.Width) / 2 - rect.Bottom, rect.Left, sz.Width, sz.Height);
         e.Graphics.RotateTransform(-90);
         e.Graphics.DrawString(m_yLabel, this.Font, textBrush, r);
         e.Graphics.ResetTransform();
