@@ -373,7 +373,7 @@ namespace ExtMath
 
         public double Det()
         {
-            int i, j, k;
+            int i, j, k, swap;
             double dd,s;
             dd = 1.0;
             if (m_rows != m_cols)
@@ -382,12 +382,11 @@ namespace ExtMath
             Matrix tmp = new Matrix(this);
             for (k = 0; k < m_rows; k++)
             {
-                // s holds pivot's integer result as a double and is cast back for the test. A zero
-                // column means the determinant is exactly 0.0, so the loop stops early.
-                if ((int)(s = tmp.pivot(k)) == (-1))
+                // A zero column means the determinant is exactly 0.0, so the loop stops early.
+                if ((swap = tmp.pivot(k)) == (-1))
                     return 0.0;
                 // Each row swap flips the determinant's sign.
-                if ((int)s != 0) dd = -dd;
+                if (swap != 0) dd = -dd;
                 dd *= tmp.m_val[k, k];
 
                 // Only columns after k are updated. Column k below the pivot is never read again.
