@@ -10,7 +10,7 @@ namespace InputCurve {
 	/// </summary>
 	public interface IInputCurveForm {
 		
-		// InputCurveForm
+		// Form
 		string Text { get;set; }
 		IntPtr Handle { get; }
 		DialogResult DialogResult {get; set;}

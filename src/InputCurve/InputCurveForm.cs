@@ -123,7 +123,7 @@ namespace InputCurve
 			this.dataGridView.Name = "dataGridView";
 			this.dataGridView.Size = new System.Drawing.Size(240, 224);
 			this.dataGridView.TabIndex = 1;
-			this.dataGridView.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.dataGrid_MouseDoubleClick);
+			this.dataGridView.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.dataGridView_MouseDoubleClick);
 			// 
 			// splitter1
 			// 
@@ -611,7 +611,7 @@ namespace InputCurve
       }
     }
 
-    private void dataGrid_MouseDoubleClick(object sender, MouseEventArgs e)
+    private void dataGridView_MouseDoubleClick(object sender, MouseEventArgs e)
     {
       DataGridView.HitTestInfo hitTestInfo;
       hitTestInfo=dataGridView.HitTest(e.X, e.Y);
