@@ -556,7 +556,7 @@ namespace InputCurve
             }
             break;
           case 1:
-            // With one point (x, y), the parabola y' = 4y/3 - y'x^2/(3x^2) passes through it,
+            // With one point (x, y), the parabola y' = 4y/3 - y x'^2/(3x^2) passes through it,
             // peaks at x = 0 and meets zero at 2x. For (3, 6): a = -6/27, c = 8, range 0..6.
             if (x > 0 && y > 0)
             {
